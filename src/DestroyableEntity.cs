@@ -115,5 +115,6 @@ public class DestroyableEntity : Entity
 
     public virtual void Die()
     {
+        Destroy(gameObject);
     }
 }
