@@ -17,9 +17,8 @@ while ((line = Console.ReadLine()) != null)
     }
     scene.Run(frames, words[..^1].Where(w => w != "-").Select(Enum.Parse<KeyCode>).ToArray());
     Transform witch = scene.witch.transform, enemy = scene.enemy.transform;
-    Console.WriteLine($"frame {scene.frame}: " + (Engine.objects.Contains(witch.gameObject)
-        ? $"witch z={witch.position.z:F2} y={witch.position.y:F2} facing={witch.eulerAngles.y:F0} hp={Scene.HP(scene.witch)} grounded={scene.witch.GetComponent<CharacterController>().isGrounded} lit={scene.WitchLit}"
-        : "witch destroyed") + " | " + (Engine.objects.Contains(enemy.gameObject)
-        ? $"enemy z={enemy.position.z:F2} facing={enemy.eulerAngles.y:F0} attacking={scene.enemy.AttackingNow} hp={Scene.HP(scene.enemy)}"
-        : "enemy destroyed"));
+    Console.WriteLine($"frame {scene.frame}: " + State(scene.witch, "witch", $"z={witch.position.z:F2} y={witch.position.y:F2} facing={witch.eulerAngles.y:F0} hp={Scene.HP(scene.witch)} grounded={scene.witch.GetComponent<CharacterController>().isGrounded} lit={scene.WitchLit}")
+        + " | " + State(scene.enemy, "enemy", $"z={enemy.position.z:F2} facing={enemy.eulerAngles.y:F0} attacking={scene.enemy.AttackingNow} hp={Scene.HP(scene.enemy)}"));
 }
+
+string State(Component entity, string name, string state) => $"{name} " + (Engine.objects.Contains(entity.gameObject) ? state : "destroyed");
