@@ -40,7 +40,7 @@ public class Enemy : AliveEntity
         }
 
         // Attacks only once fully turned to the path direction or when not moving.
-        if (transform.eulerAngles.y == targetYRotation || agent.desiredVelocity == Vector3.zero)
+        if (Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, targetYRotation)) < 0.01f || agent.desiredVelocity == Vector3.zero)
         {
             if (Vector3.Distance(transform.position, core.Player.transform.position) < attackRadius)
             {

@@ -25,7 +25,7 @@ public class MeleeWeapon : Weapon
         // Searches parents so hitting any child collider of a target reaches its
         // DestroyableEntity.
         DestroyableEntity entity = other.GetComponentInParent<DestroyableEntity>();
-        if (entity != null)
+        if (entity != null && entity != owner)
         {
             entity.DealDamage(damage, owner.transform.position);
         }

@@ -156,6 +156,10 @@ public class EnemyTests
             scene.Run(1, KeyCode.D);
         Assert.Equal(2, Scene.HP(scene.witch));
         Assert.True(scene.enemy.DamagingNow);
+        // The blade starts touching its own wielder's body while the window is open.
+        scene.enemy.gameObject.AddComponent<Collider>();
+        scene.Run(1);
+        Assert.Equal(3, Scene.HP(scene.enemy));
     }
 
     [Fact]

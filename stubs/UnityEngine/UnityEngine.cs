@@ -292,9 +292,11 @@ public static class Mathf
     public static float Exp(float power) => MathF.Exp(power);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
 
+    public static float DeltaAngle(float current, float target) => ((target - current) % 360 + 540) % 360 - 180;
+
     public static float MoveTowardsAngle(float current, float target, float maxDelta)
     {
-        float delta = ((target - current) % 360 + 540) % 360 - 180;
+        float delta = DeltaAngle(current, target);
         return Math.Abs(delta) <= maxDelta ? target : current + Math.Sign(delta) * maxDelta;
     }
 }
