@@ -85,17 +85,17 @@ public class DestroyableEntity : Entity
     /// </summary>
     private IEnumerator BlinkRoutine()
     {
-        bool isWhite = false;
+        bool isLit = false;
 
         // Toggles every 0.1 s for as long as the invincibility window lasts, e.g. 1 s gives about
         // ten toggles.
         while (frameTimer < invincibilityFrame)
         {
-            isWhite = !isWhite;
-            SetEmissionColor(isWhite ? Color.red * 2f : Color.black);
+            isLit = !isLit;
+            SetEmissionColor(isLit ? Color.red * 2f : Color.black);
 
-            var blinkIntervalMs = 0.1f;
-            yield return new WaitForSeconds(blinkIntervalMs);
+            var blinkInterval = 0.1f;
+            yield return new WaitForSeconds(blinkInterval);
         }
 
         // Ensures the flash ends unlit even if the loop exits on a red step.
