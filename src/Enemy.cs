@@ -50,10 +50,10 @@ public class Enemy : AliveEntity
                 direction = direction.normalized;
 
                 float dot = Vector3.Dot(transform.forward, direction);
-                float Match = 0.9f;
+                float facingThreshold = 0.9f;
                 // Also attacks when nearly level with the player on z, where the direction can
                 // collapse to zero.
-                if (dot > Match || Mathf.Abs(transform.position.z - core.Player.transform.position.z) < 0.25f)
+                if (dot > facingThreshold || Mathf.Abs(transform.position.z - core.Player.transform.position.z) < 0.25f)
                 {
                     _attackingNow = true;
                     agent.ResetPath();
